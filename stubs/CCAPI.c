@@ -1,0 +1,42 @@
+/* Stand-in for CCAPI's CCAPI.dll: the exports that PS3.CCAPI binds, over the simulated console of
+ * console.h. Success is 0, failure non-zero. Any address reaches the one console. */
+#include "console.h"
+
+#define CCAPI_OK 0
+#define CCAPI_ERROR -1
+#define RESULT(ok) ((ok) ? CCAPI_OK : CCAPI_ERROR)
+
+int CCAPIConnectConsole(const char *ipaddress)
+{
+	if (ipaddress == NULL || !*ipaddress) return CCAPI_ERROR;
+	Connected = 1;
+	return CCAPI_OK;
+}
+
+int CCAPIDisconnectConsole(void)
+{
+	int ok = Connected;
+
+	Connected = 0;
+	return RESULT(ok);
+}
+
+int CCAPIGetProcessList(uint32_t *count, uint32_t *pids)
+{
+	return RESULT(ListProcesses(count, pids));
+}
+
+int CCAPIGetProcessName(uint32_t pid, char *name)
+{
+	return RESULT(ProcessName(pid, name));
+}
+
+int CCAPISetMemory(uint32_t pid, uint64_t address, uint32_t size, uint8_t *buffer)
+{
+	return RESULT(AccessMemory(pid, address, size, buffer, 1));
+}
+
+int CCAPIGetMemory(uint32_t pid, uint64_t address, uint32_t size, uint8_t *buffer)
+{
+	return RESULT(AccessMemory(pid, address, size, buffer, 0));
+}
