@@ -28,7 +28,11 @@ int CCAPIGetProcessList(uint32_t *count, uint32_t *pids)
 
 int CCAPIGetProcessName(uint32_t pid, char *name)
 {
-	return RESULT(ProcessName(pid, name));
+	int i = FindProcess(pid);
+
+	if (!Connected || i < 0 || name == NULL) return CCAPI_ERROR;
+	strcpy(name, ProcessNames[i]);
+	return CCAPI_OK;
 }
 
 int CCAPISetMemory(uint32_t pid, uint64_t address, uint32_t size, uint8_t *buffer)

@@ -37,15 +37,6 @@ static int ListProcesses(uint32_t *count, uint32_t *pids)
 	return 1;
 }
 
-static int ProcessName(uint32_t pid, char *name)
-{
-	int i = FindProcess(pid);
-
-	if (!Connected || i < 0 || name == NULL) return 0;
-	strcpy(name, ProcessNames[i]);
-	return 1;
-}
-
 /* Copies between buffer and the game's memory; every byte must lie inside it */
 static int AccessMemory(uint32_t pid, uint64_t address, uint64_t size, uint8_t *buffer, int write)
 {
