@@ -6,6 +6,9 @@
 #define CCAPI_ERROR -1
 #define RESULT(ok) ((ok) ? CCAPI_OK : CCAPI_ERROR)
 
+/* The names of console.h's ProcessIDs, in their order */
+static const char *ProcessNames[] = { "/dev_flash/vsh/module/vsh.self", "/dev_hdd0/game/GAME00000/USRDIR/EBOOT.BIN" };
+
 int CCAPIConnectConsole(const char *ipaddress)
 {
 	if (ipaddress == NULL || !*ipaddress) return CCAPI_ERROR;

@@ -7,8 +7,8 @@
 #define MEMORY_BASE 0x10000ULL
 #define MEMORY_SIZE 0x1000000ULL
 
+/* The system process from dev_flash, then the game: CCAPI.c holds their names */
 static const uint32_t ProcessIDs[] = { 0x01000300, 0x01010200 };
-static const char *ProcessNames[] = { "/dev_flash/vsh/module/vsh.self", "/dev_hdd0/game/GAME00000/USRDIR/EBOOT.BIN" };
 #define PROCESS_COUNT (sizeof(ProcessIDs) / sizeof(ProcessIDs[0]))
 
 static uint8_t Memory[MEMORY_SIZE];
