@@ -46,6 +46,17 @@ public class GlobalTests
     }
 
     [Fact]
+    public void GetHWIDHashesThisMachineOnce()
+    {
+        string hwid = Global.GetHWID();
+
+        Assert.Matches("^[0-9A-Fa-f]{128}$", hwid);
+        Assert.Same(hwid, Global.GetHWID());
+        // The SHA-512 of an empty string: nothing was read
+        Assert.False(hwid.Equals("cf83e1357eefb8bdf1542850d66d8007d620e4050b5715dc83f4a921d36ce9ce47d0d13c5d85f2b0ff8318d2877eec2f63b931bd47417a81a538327af927da3e", StringComparison.OrdinalIgnoreCase));
+    }
+
+    [Fact]
     public void ChecksAcceptGoodInputAndRefuseBad()
     {
         Assert.True(Global.IsValidUsername("Player_1"));
