@@ -18,10 +18,7 @@ int CCAPIConnectConsole(const char *ipaddress)
 
 int CCAPIDisconnectConsole(void)
 {
-	int ok = Connected;
-
-	Connected = 0;
-	return RESULT(ok);
+	return RESULT(Disconnect());
 }
 
 int CCAPIGetProcessList(uint32_t *count, uint32_t *pids)

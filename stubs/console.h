@@ -22,6 +22,21 @@ static int FindProcess(uint32_t pid)
 	return -1;
 }
 
+/* Whether the console is connected and lists pid */
+static int Reaches(uint32_t pid)
+{
+	return Connected && FindProcess(pid) >= 0;
+}
+
+/* Fails when not connected */
+static int Disconnect(void)
+{
+	int ok = Connected;
+
+	Connected = 0;
+	return ok;
+}
+
 /* With no pids, only the count; else up to *count ids, and the count written */
 static int ListProcesses(uint32_t *count, uint32_t *pids)
 {
@@ -40,7 +55,7 @@ static int ListProcesses(uint32_t *count, uint32_t *pids)
 /* Copies between buffer and the game's memory; every byte must lie inside it */
 static int AccessMemory(uint32_t pid, uint64_t address, uint64_t size, uint8_t *buffer, int write)
 {
-	if (!Connected || FindProcess(pid) < 0 || buffer == NULL) return 0;
+	if (!Reaches(pid) || buffer == NULL) return 0;
 	if (address < MEMORY_BASE || size > MEMORY_SIZE || address - MEMORY_BASE > MEMORY_SIZE - size) return 0;
 
 	if (write) memcpy(Memory + (address - MEMORY_BASE), buffer, size);

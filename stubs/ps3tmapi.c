@@ -22,10 +22,7 @@ int SNPS3Connect(int target, const char *application)
 
 int SNPS3Disconnect(int target)
 {
-	int ok = Connected;
-
-	Connected = 0;
-	return RESULT(ok);
+	return RESULT(Disconnect());
 }
 
 int SNPS3ProcessList(int target, uint32_t *count, uint32_t *pids)
@@ -35,12 +32,12 @@ int SNPS3ProcessList(int target, uint32_t *count, uint32_t *pids)
 
 int SNPS3ProcessAttach(int target, uint32_t unit, uint32_t pid)
 {
-	return RESULT(Connected && FindProcess(pid) >= 0);
+	return RESULT(Reaches(pid));
 }
 
 int SNPS3ProcessContinue(int target, uint32_t pid)
 {
-	return RESULT(Connected && FindProcess(pid) >= 0);
+	return RESULT(Reaches(pid));
 }
 
 int SNPS3ProcessSetMemory(int target, uint32_t unit, uint32_t pid, uint64_t thread, uint64_t address, int count, uint8_t *buffer)
