@@ -835,7 +835,7 @@ internal static class PS3
 			if (SUCCESS(SNPS3InitTargetComms()))
 
 				// Return our connected result
-				return SUCCESS(SNPS3Connect(-2, null));
+				return SUCCESS(SNPS3Connect(0, null));
 
 			// Return a failed state
 			return false;
