@@ -23,7 +23,7 @@ class Global
 
     public static bool IsValidIP(string input)
     {
-        return Regex.IsMatch(input, "^([0-9]{1,3}\\.){3}[0-9]{1,3}$");
+        return Regex.IsMatch(input, "^((25[0-5]|2[0-4][0-9]|[01]?[0-9]?[0-9])\\.){3}(25[0-5]|2[0-4][0-9]|[01]?[0-9]?[0-9])$");
     }
 
     public static bool IsValidUsername(string input)

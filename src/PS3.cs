@@ -53,7 +53,7 @@ internal static class PS3
 		// Validate ipaddress
 		if (ipaddress != null)
 		{
-			return (Regex.IsMatch(ipaddress, @"^([0-9]{1,3}\.){3}[0-9]{1,3}$"));
+			return (Regex.IsMatch(ipaddress, @"^((25[0-5]|2[0-4][0-9]|[01]?[0-9]?[0-9])\.){3}(25[0-5]|2[0-4][0-9]|[01]?[0-9]?[0-9])$"));
 		}
 		else return false;
 	}
