@@ -275,7 +275,7 @@ internal static class PS3
 		byte[] buffer = Encoder.GetBytes(value);
 
 		// Write our string to our address
-		if (SetMemory((uint)address, buffer))
+		if (SetMemory(address, buffer))
 		{
 			// Return success
 			return true;
@@ -931,7 +931,7 @@ internal static class PS3
 			byte[] buffer = new byte[length];
 
 			// Read our memory
-			int result = SNPS3ProcessGetMemory(0, 0, ProcessID, 0, address, length, buffer);
+			SNPS3ProcessGetMemory(0, 0, ProcessID, 0, address, length, buffer);
 
 			// Return our memory
 			return buffer;
@@ -1159,7 +1159,7 @@ internal static class PS3
 			byte[] buffer = new byte[length];
 
 			// Read our memory
-			int result = (int)GetProcessMemory(ProcessID, address, (uint)length, buffer);
+			GetProcessMemory(ProcessID, address, (uint)length, buffer);
 
 			// Return our memory
 			return buffer;
