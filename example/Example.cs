@@ -2,7 +2,7 @@ using System;
 
 
 /// <summary>
-/// Runs each job once, as a tool built on Program would: Example USERNAME TMAPI|CCAPI IP
+/// Runs each part once, as a tool built on Program would: Example USERNAME TMAPI|CCAPI IP
 /// </summary>
 class Example
 {

@@ -3,7 +3,7 @@ using System.IO;
 using Xunit;
 
 /// <summary>
-/// Global's jobs: the username and IP checks and the settings file. Global is static, so its
+/// Global: the username and IP checks and the settings file. Global is static, so its
 /// tests stay in this one class.
 /// </summary>
 public class GlobalTests

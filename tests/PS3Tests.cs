@@ -2,7 +2,7 @@ using System;
 using Xunit;
 
 /// <summary>
-/// PS3's jobs through the console stand-ins that stubs/install puts in place. PS3 is static and
+/// PS3 through the console stand-ins that stubs/install puts in place. PS3 is static and
 /// keeps its state, so its tests stay in this one class.
 /// </summary>
 public class PS3Tests
