@@ -55,9 +55,9 @@ class Global
             {
                 if (components[i].Length > 1)
                 {
-                    using (var scope = new ManagementClass(components[i][0]).GetInstances())
+                    using (var instances = new ManagementClass(components[i][0]).GetInstances())
                     {
-                        foreach (ManagementObject instance in scope)
+                        foreach (ManagementObject instance in instances)
                         {
                             for (int j = 1; j < components[i].Length; j++)
                             {
